@@ -58,7 +58,7 @@ namespace GALDARA.MSTS.Horace
 
                 // The filename is the last bit.
                 form.labelTSection.Text = filename.Substring(
-                    filename.LastIndexOf('\\') + 1);
+                    filename.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
 
                 // Look for a build number.
                 if (tsection[0] is CommentToken)
@@ -166,10 +166,10 @@ namespace GALDARA.MSTS.Horace
                 ArrayToken array = (ArrayToken)route[0];
                 form.labelRoute.Text =
                     array["Name"].ToString().Replace("\"", "");
-                // A path with no backslash makes Substring throw, which also resets the label and
-                // clears routeFolder.
-                routeFolder =
-                    filename.Substring(0, filename.LastIndexOf('\\'));
+                // A path with no directory separator makes Substring throw, which also resets the
+                // label and clears routeFolder.
+                routeFolder = filename.Substring(
+                    0, filename.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             }
             catch
             {
@@ -177,6 +177,180 @@ namespace GALDARA.MSTS.Horace
                 routeFolder = null;
             }
 
+        }
+
+        /// <summary>
+        /// Checks the route's world files (and tdb) against tsection.dat, and with save true
+        /// writes the changes.
+        /// </summary>
+        internal void ProcessRoute(bool save)
+        {
+            if (tsection == null || routeFolder == null)
+            {
+                form.statusBar.Text = "Open tsection.dat and route.trk first.";
+                return;
+            }
+            form.textOut.Text = "";
+            form.statusBar.Text = "";
+            sectionOld = UInt32.MaxValue;
+            shapeOld = UInt32.MaxValue;
+
+            try
+            {
+                // Replacements: a shape name now in the route maps to the index of a combo.
+                Hashtable replace = new Hashtable();
+                TextBox[] texts = { form.textSection1, form.textSection2,
+                    form.textSection3, form.textSection4, form.textSection5 };
+                ComboBox[] combos = { form.comboSection1, form.comboSection2,
+                    form.comboSection3, form.comboSection4, form.comboSection5 };
+                for (int i = 0; i < texts.Length; i++)
+                {
+                    if (texts[i].Text != "")
+                    {
+                        replace[texts[i].Text.ToLower()] = combos[i].SelectedIndex;
+                    }
+                }
+
+                string[] filenames = System.IO.Directory.GetFiles(routeFolder + "\\world", "*.w");
+
+                // Find the lowest dynamic ids first.
+                if (form.checkDynamic.Checked)
+                {
+                    foreach (string filename in filenames)
+                    {
+                        TokenFile file = TokenFile.ReadFile(filename);
+                        foreach (ArrayToken dyn in Children(file, "Dyntrack"))
+                        {
+                            Value sections = dyn["TrackSections"];
+                            foreach (ArrayToken section in Children(sections, "TrackSection"))
+                            {
+                                uint id = section[1].ToUInt();
+                                if (id != UInt32.MaxValue && id < sectionOld)
+                                {
+                                    sectionOld = id;
+                                }
+                            }
+                            shapeOld = Math.Min(shapeOld, dyn["SectionIdx"].ToUInt());
+                        }
+                    }
+                    // Ids that already start at the limits need no change.
+                    if (sectionOld == sectionLimit && shapeOld == shapeLimit)
+                    {
+                        sectionOld = UInt32.MaxValue;
+                        shapeOld = UInt32.MaxValue;
+                    }
+                }
+                int sectionDelta = (int)(sectionLimit - sectionOld);
+                int shapeDelta = (int)(shapeLimit - shapeOld);
+
+                int total = 0;
+                foreach (string filename in filenames)
+                {
+                    TokenFile file = TokenFile.ReadFile(filename);
+                    string report = "";
+                    int count = 0;
+
+                    if (form.checkStatic.Checked)
+                    {
+                        foreach (ArrayToken obj in Children(file, "TrackObj"))
+                        {
+                            Value fileName = ((ValueList)obj["FileName"])[0];
+                            Value sectionIdx = ((ValueList)obj["SectionIdx"])[0];
+                            string name = fileName.ToString().Replace("\"", "");
+                            object index = replace[name.ToLower()];
+                            if (index == null)
+                            {
+                                index = shapeNames[name.ToLower()];
+                            }
+                            if (index == null)
+                            {
+                                report += "\r\n  Not in tsection.dat: " + name;
+                                continue;
+                            }
+                            string newName = (string)shapes.GetKey((int)index);
+                            uint newIdx = (uint)shapes.GetByIndex((int)index);
+                            if (name != newName || sectionIdx.ToUInt() != newIdx)
+                            {
+                                report += "\r\n  " + name + " (" + sectionIdx + ") > "
+                                    + newName + " (" + newIdx + ")";
+                                fileName.Val = newName;
+                                sectionIdx.Val = newIdx;
+                                count++;
+                            }
+                        }
+                    }
+
+                    // With both old values at UInt32.MaxValue (Dynamic unticked, or ids already
+                    // at the limits) no id moves.
+                    foreach (ArrayToken dyn in Children(file, "Dyntrack"))
+                    {
+                        int moved = 0;
+                        Value sections = dyn["TrackSections"];
+                        foreach (ArrayToken section in Children(sections, "TrackSection"))
+                        {
+                            Value id = section[1];
+                            if (id.ToUInt() >= sectionOld && id.ToUInt() != UInt32.MaxValue)
+                            {
+                                id.Val = (uint)(id.ToUInt() + sectionDelta);
+                                moved++;
+                            }
+                        }
+                        Value shapeIdx = ((ValueList)dyn["SectionIdx"])[0];
+                        if (shapeIdx.ToUInt() >= shapeOld)
+                        {
+                            shapeIdx.Val = (uint)(shapeIdx.ToUInt() + shapeDelta);
+                            moved++;
+                        }
+                        if (moved > 0)
+                        {
+                            report += "\r\n  Dyntrack " + dyn["UiD"] + ": " + moved + " ids moved";
+                            count++;
+                        }
+                    }
+
+                    if (report != "")
+                    {
+                        form.textOut.AppendText("\r\n"
+                            + System.IO.Path.GetFileName(filename) + report);
+                    }
+                    if (save && count > 0)
+                    {
+                        file.WriteFile(filename);
+                    }
+                    total += count;
+                }
+                form.textOut.AppendText("\r\n" + total + " changes in "
+                    + filenames.Length + " world files.");
+
+                if (form.checkTDB.Checked)
+                {
+                    ProcessTDB(save);
+                }
+            }
+            catch (Exception e)
+            {
+                form.statusBar.Text = e.Message;
+            }
+        }
+
+        /// <summary>
+        /// The tokens of that name in the world file's Tr_Worldfile, or in a token.
+        /// </summary>
+        private static ArrayList Children(Value parent, string name)
+        {
+            ArrayList tokens = new ArrayList();
+            if (parent is TokenFile)
+            {
+                parent = ((TokenFile)parent)["Tr_Worldfile"];
+            }
+            foreach (Value value in (ValueList)parent)
+            {
+                if (String.Compare(value.Name, name, true) == 0)
+                {
+                    tokens.Add(value);
+                }
+            }
+            return tokens;
         }
 
         /// <summary>
