@@ -303,7 +303,7 @@ namespace GALDARA.MSTS.Horace
                         }
                         if (moved > 0)
                         {
-                            report += "\r\n  Dyntrack " + dyn["UiD"] + ": " + moved + " ids moved";
+                            report += "\r\n  Dyntrack: " + moved + " ids moved";
                             count++;
                         }
                     }

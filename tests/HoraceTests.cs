@@ -65,7 +65,7 @@ namespace GALDARA.MSTS.Horace.Tests
             byte[] tdb = System.IO.File.ReadAllBytes(Data("route", "myroute.tdb"));
             OpenBoth();
             Click("menuCheck");
-            Assert.Contains("Dyntrack 5: 3 ids moved", form.textOut.Text);
+            Assert.Contains("Dyntrack: 3 ids moved", form.textOut.Text);
             Assert.Contains("1 TDB changes.", form.textOut.Text);
             Assert.Equal(world, System.IO.File.ReadAllBytes(World()));
             Assert.Equal(tdb, System.IO.File.ReadAllBytes(Data("route", "myroute.tdb")));
@@ -109,6 +109,33 @@ namespace GALDARA.MSTS.Horace.Tests
             Click("menuCheck");
             Assert.Contains("0 changes in 1 world files.", form.textOut.Text);
             Assert.Contains("No TDB changes.", form.textOut.Text);
+        }
+
+        /// <summary>
+        /// w-000002+000001.w is a compressed binary world file, made once with a short script: a
+        /// TrackObj of OldTrack.s with SectionIdx 37, a Dyntrack whose sections are 38000,
+        /// 38001 and unused and whose SectionIdx is 38002, and a block of another kind (id 0x0A).
+        /// </summary>
+        [Fact]
+        public void UpdateBinaryWorldFile()
+        {
+            string binary = Data("route", "world", "w-000002+000001.w");
+            System.IO.File.Move(Data("w-000002+000001.w"), binary);
+            object other = ((ValueList)TokenFile.ReadFile(binary)[0])[2].Val;
+            OpenBoth();
+            form.checkStatic.Checked = true;
+            form.textSection1.Text = "OLDTRACK.S";
+            form.comboSection1.SelectedIndex = 2;
+            Click("menuUpdate");
+
+            Assert.Equal("A2t10mStrt.s 3", Shape(Tokens(binary, "TrackObj")[0]));
+            ValueList dyn = Tokens(binary, "Dyntrack")[0];
+            Assert.Equal("40000", dyn["SectionIdx"].ToString());
+            Assert.Equal(new[] { "40000", "40001", "4294967295" },
+                Tokens(binary, "TrackSection").Select(s => s[1].ToUInt().ToString()).ToArray());
+            Assert.Equal(other, ((ValueList)TokenFile.ReadFile(binary)[0])[2].Val);
+            Assert.Equal("SIMISA@F", System.Text.Encoding.ASCII.GetString(
+                System.IO.File.ReadAllBytes(binary), 0, 8));
         }
 
         [Fact]

@@ -99,6 +99,9 @@ namespace GALDARA.MSTS.Tokens
     /// </summary>
     public class ArrayToken : ValueList
     {
+        // The block id and label of a token read from a binary file.
+        internal uint Id;
+        internal string Label;
     }
 
     /// <summary>
