@@ -43,12 +43,14 @@ namespace GALDARA.MSTS.Tokens
             byte[] data = File.ReadAllBytes(filename);
             string text = null;
             string header;
+            int pos = 0;
             bool compressed =
                 Encoding.ASCII.GetString(data, 0, Math.Min(8, data.Length)) == "SIMISA@F";
             if (data.Length > 1 && data[0] == 0xFF && data[1] == 0xFE)
             {
                 text = Encoding.Unicode.GetString(data, 2, data.Length - 2);
-                header = text.Substring(0, text.IndexOf('\n') + 1).Trim();
+                pos = text.IndexOf('\n') + 1;
+                header = text.Substring(0, pos).Trim();
             }
             else
             {
@@ -75,7 +77,6 @@ namespace GALDARA.MSTS.Tokens
             file.compressed = compressed;
             if (text != null)
             {
-                int pos = text.IndexOf('\n') + 1;
                 Read(text, ref pos, file, path);
             }
             else
@@ -155,11 +156,12 @@ namespace GALDARA.MSTS.Tokens
                 }
                 pos = next;
                 string lower = word.ToLower();
-                ArrayToken token = (ArrayToken)Create(path + "_." + word,
+                string tokenPath = path + "_." + word;
+                ArrayToken token = (ArrayToken)Create(tokenPath,
                     lower == "comment" || lower == "skip" || lower.StartsWith("_")
                     ? new CommentToken() : new ArrayToken());
                 token.Name = word;
-                Read(text, ref pos, token, path + "_." + word);
+                Read(text, ref pos, token, tokenPath);
                 list.Add(token);
             }
         }
@@ -181,7 +183,8 @@ namespace GALDARA.MSTS.Tokens
             }
 
             string name = block.Substring(0, block.IndexOf(' '));
-            ArrayToken token = (ArrayToken)Create(path + "_." + name, new ArrayToken());
+            string tokenPath = path + "_." + name;
+            ArrayToken token = (ArrayToken)Create(tokenPath, new ArrayToken());
             token.Name = name;
             token.Id = id;
             token.Label = new string(reader.ReadChars(reader.ReadByte()));
@@ -192,11 +195,11 @@ namespace GALDARA.MSTS.Tokens
                     case '*':
                         while (reader.BaseStream.Position < end)
                         {
-                            ReadBlock(reader, token, path + "_." + name);
+                            ReadBlock(reader, token, tokenPath);
                         }
                         break;
                     case 'b':
-                        ReadBlock(reader, token, path + "_." + name);
+                        ReadBlock(reader, token, tokenPath);
                         break;
                     case 'u':
                         token.Add(NewValue(reader.ReadUInt32()));
