@@ -266,7 +266,7 @@ namespace GALDARA.MSTS.Horace {
 			// 
 			// saveFileDialog
 			// 
-			this.saveFileDialog.DefaultExt = "*.txt";
+			this.saveFileDialog.DefaultExt = "txt";
 			this.saveFileDialog.Filter = "Text files (*txt)|*.txt";
 			this.saveFileDialog.Title = "Save report...";
 			// 
@@ -646,6 +646,7 @@ namespace GALDARA.MSTS.Horace {
 		private void MenuAboutClick(object sender, System.EventArgs e) {
 			Form f = new AboutForm();
 			f.ShowDialog(this);
+			f.Dispose();
 		}
 	}
 }
