@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.ComponentModel.Design.Serialization;
 using System.Windows.Forms;
 
 using GALDARA.MSTS.Tokens;
@@ -401,8 +400,8 @@ namespace GALDARA.MSTS.Horace
                             sections[j];
 
                         // Now update the indices.
-                        Value val1 = (Value)section[0];
-                        Value val2 = (Value)section[1];
+                        Value val1 = section[0];
+                        Value val2 = section[1];
                         // Both indices are shifted together when either one is at or above its old
                         // limit. With sectionOld still at UInt32.MaxValue, almost no index
                         // qualifies.
