@@ -124,8 +124,8 @@ namespace GALDARA.MSTS.Horace
 
             // Sort the shapenames.
             int index = 0;
-            IList ar = this.shapes.GetKeyList();
-            foreach (string shape in ar)
+            IList names = this.shapes.GetKeyList();
+            foreach (string shape in names)
             {
                 try
                 {
@@ -140,13 +140,13 @@ namespace GALDARA.MSTS.Horace
             form.progressBar.Visible = false;
 
             // Update combos.
-            form.comboSection1.DataSource = new ArrayList(ar);
+            form.comboSection1.DataSource = new ArrayList(names);
             // Each combo gets its own copy, so bound combos don't share a currency manager and
             // change selection together.
-            form.comboSection2.DataSource = new ArrayList(ar);
-            form.comboSection3.DataSource = new ArrayList(ar);
-            form.comboSection4.DataSource = new ArrayList(ar);
-            form.comboSection5.DataSource = new ArrayList(ar);
+            form.comboSection2.DataSource = new ArrayList(names);
+            form.comboSection3.DataSource = new ArrayList(names);
+            form.comboSection4.DataSource = new ArrayList(names);
+            form.comboSection5.DataSource = new ArrayList(names);
 
         }
 
@@ -400,18 +400,18 @@ namespace GALDARA.MSTS.Horace
                             sections[j];
 
                         // Now update the indices.
-                        Value val1 = section[0];
-                        Value val2 = section[1];
+                        Value sectionId = section[0];
+                        Value shapeId = section[1];
                         // Both indices are shifted together when either one is at or above its old
                         // limit. With sectionOld still at UInt32.MaxValue, almost no index
                         // qualifies.
-                        if (val1.ToUInt() >= sectionOld ||
-                            val2.ToUInt() >= shapeOld)
+                        if (sectionId.ToUInt() >= sectionOld ||
+                            shapeId.ToUInt() >= shapeOld)
                         {
                             // The uint plus int sum is computed as long, then cast back. For
                             // example, 40005 with a delta of 2000 becomes 42005.
-                            val1.Val = (uint)(val1.ToUInt() + sectionDelta);
-                            val2.Val = (uint)(val2.ToUInt() + shapeDelta);
+                            sectionId.Val = (uint)(sectionId.ToUInt() + sectionDelta);
+                            shapeId.Val = (uint)(shapeId.ToUInt() + shapeDelta);
                             count++;
                         }
                     }
